@@ -227,14 +227,14 @@ public class DealerMulti2vs2 : MonoBehaviour
 
                     if (timerSendMessage > intervalSendMessage)
                     {
-                        GameSparksManager.instance.sendPacket((int)OpCode.ready, GameSparksRT.DeliveryIntent.RELIABLE, null);
+                        GameSparksManager.instance.sendPacket(PacketCodes.matchReady, GameSparksRT.DeliveryIntent.RELIABLE, null);
                         timerSendMessage = 0;
                     }
                 }
                 else if (!readySent)
                 {
                     readySent = true;
-                    GameSparksManager.instance.sendPacket((int)OpCode.ready, GameSparksRT.DeliveryIntent.RELIABLE, null);
+                    GameSparksManager.instance.sendPacket(PacketCodes.matchReady, GameSparksRT.DeliveryIntent.RELIABLE, null);
                 }
 
                 checkOpponentReady();
@@ -297,7 +297,7 @@ public class DealerMulti2vs2 : MonoBehaviour
                     {
                         if (!turnReadySent)
                         {
-                            GameSparksManager.instance.sendPacket((int)OpCode.turnPrepareOpcode, GameSparksRT.DeliveryIntent.RELIABLE, null);
+                            GameSparksManager.instance.sendPacket(PacketCodes.turnReady, GameSparksRT.DeliveryIntent.RELIABLE, null);
                             turnReadySent = true;
                         }
 
@@ -320,7 +320,7 @@ public class DealerMulti2vs2 : MonoBehaviour
                     }
                     else if (timerSendMessage > intervalSendMessage)
                     {
-                        GameSparksManager.instance.sendPacket((int)OpCode.turnPrepareOpcode, GameSparksRT.DeliveryIntent.RELIABLE, null);
+                        GameSparksManager.instance.sendPacket(PacketCodes.turnReady, GameSparksRT.DeliveryIntent.RELIABLE, null);
                         timerSendMessage = 0;
                     }
                 }
@@ -332,13 +332,13 @@ public class DealerMulti2vs2 : MonoBehaviour
 
                         if (timerSendMessage > intervalSendMessage)
                         {
-                            GameSparksManager.instance.sendPacket((int)OpCode.turnPrepareOpcode, GameSparksRT.DeliveryIntent.RELIABLE, null);
+                            GameSparksManager.instance.sendPacket(PacketCodes.turnReady, GameSparksRT.DeliveryIntent.RELIABLE, null);
                             timerSendMessage = 0;
                         }
                     }
                     else if (!turnReadySent)
                     {
-                        GameSparksManager.instance.sendPacket((int)OpCode.turnPrepareOpcode, GameSparksRT.DeliveryIntent.RELIABLE, null);
+                        GameSparksManager.instance.sendPacket(PacketCodes.turnReady, GameSparksRT.DeliveryIntent.RELIABLE, null);
                         turnReadySent = true;
                     }
                 }
@@ -793,8 +793,8 @@ public class DealerMulti2vs2 : MonoBehaviour
 
                     using (RTData cardIndex = RTData.Get())
                     {
-                        cardIndex.SetInt((uint)cardIndices.cardIndex, hand[turn].cards.IndexOf(card));
-                        GameSparksManager.instance.sendPacket((int)OpCode.replyOpCode, GameSparksRT.DeliveryIntent.RELIABLE, cardIndex);
+                        cardIndex.SetInt((uint)cardIndices.cardIndex, card.suit * 10 + card.value);
+                        GameSparksManager.instance.sendPacket(PacketCodes.thrownCard, GameSparksRT.DeliveryIntent.RELIABLE, cardIndex);
                     }
 
                    
@@ -826,7 +826,7 @@ public class DealerMulti2vs2 : MonoBehaviour
 
     void onContinueButtonClick()
     {
-        GameSparksManager.instance.sendPacket((int)OpCode.nextRoundOpcode, GameSparksRT.DeliveryIntent.RELIABLE, null);
+        GameSparksManager.instance.sendPacket(PacketCodes.nextRound, GameSparksRT.DeliveryIntent.RELIABLE, null);
         nextRoundSend = true;
 
         if (nextRoundReceived)
@@ -1038,23 +1038,23 @@ public class DealerMulti2vs2 : MonoBehaviour
     public void OnPacketReceived(RTPacket _packet)
     {
 
-        if (_packet.OpCode == (int)OpCode.ready)
+        if (_packet.OpCode == PacketCodes.matchReady)
         {
             //segna come pronto il giocatore che ha inviato il pacchetto
             opponentsReady[GameSparksManager.instance.findIndexByPeer(_packet.Sender)] = true;
         }
-        else if (_packet.OpCode == (int)OpCode.startingInfo)
+        else if (_packet.OpCode == PacketCodes.startingInfo)
         {
             buildDeck(_packet);
             starter = (int)_packet.Data.GetInt(41);
             gameState = GameState.gameSetup;
 
         }
-        else if (_packet.OpCode == (int)OpCode.turnPrepareOpcode)
+        else if (_packet.OpCode == PacketCodes.turnReady)
         {
             turnsReadyReceived[GameSparksManager.instance.findIndexByPeer(_packet.Sender)] = true;
         }
-        else if (_packet.OpCode == (int)OpCode.replyOpCode)
+        else if (_packet.OpCode == PacketCodes.thrownCard)
         {
             int senderIndex = GameSparksManager.instance.findIndexByPeer(_packet.Sender);
             int? playedIndex = _packet.Data.GetInt((uint)cardIndices.cardIndex);
@@ -1064,7 +1064,7 @@ public class DealerMulti2vs2 : MonoBehaviour
                 return;
             }
 
-            int cardPosition = (int)playedIndex;
+            int cardPosition = hand[senderIndex].cards.FindIndex(c => c.suit * 10 + c.value == playedIndex);
 
             if (cardPosition < 0 || cardPosition >= hand[senderIndex].cards.Count)
             {
@@ -1080,7 +1080,7 @@ public class DealerMulti2vs2 : MonoBehaviour
             StartCoroutine(changeState(GameState.evaluating));
 
         }
-        else if (_packet.OpCode == (int)OpCode.nextRoundOpcode)
+        else if (_packet.OpCode == PacketCodes.nextRound)
         {
             nextRoundsReceived[GameSparksManager.instance.findIndexByPeer(_packet.Sender)] = true;
         }
@@ -1127,7 +1127,7 @@ public class DealerMulti2vs2 : MonoBehaviour
             }
             info.SetInt((uint)deck.cards.Count + 1, starter);
 
-            GameSparksManager.instance.sendPacket((int)OpCode.startingInfo, GameSparksRT.DeliveryIntent.RELIABLE, info);
+            GameSparksManager.instance.sendPacket(PacketCodes.startingInfo, GameSparksRT.DeliveryIntent.RELIABLE, info);
         }
     }
 

@@ -615,9 +615,9 @@ public class DealerSingle2vs2 : MonoBehaviour
             finishScore1.scopa = this.score[0].scopa + this.score[2].scopa;
             finishScore2.scopa = this.score[1].scopa + this.score[3].scopa;
 
-            foreach (Deck score in this.score)
+            foreach (Deck playerScore in this.score)
             {
-                score.scopa = 0;
+                playerScore.scopa = 0;
             }
 
             gameState = GameState.finish;

@@ -217,7 +217,7 @@ public class GameSparksManager : MonoBehaviour
                     auth = true;
                     ownUserID = response.UserId;
                     ownDisplayName = _username;
-
+                    loggedAsGuest = false;
 
 
                 }

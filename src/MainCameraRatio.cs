@@ -9,5 +9,27 @@ public class MainCameraRatio : MonoBehaviour
 
     void Awake()
     {
+        // Shrinks the camera's viewport to 16:9, leaving black bars above and below or at the
+        // sides.
+        float windowaspect = (float)Screen.width / (float)Screen.height;
+        float scaleheight = windowaspect / targetaspect;
+        Camera camera = GetComponent<Camera>();
+        Rect rect = camera.rect;
+        if (scaleheight < 1.0f)
+        {
+            rect.width = 1.0f;
+            rect.height = scaleheight;
+            rect.x = 0;
+            rect.y = (1.0f - scaleheight) / 2.0f;
+        }
+        else
+        {
+            float scalewidth = 1.0f / scaleheight;
+            rect.width = scalewidth;
+            rect.height = 1.0f;
+            rect.x = (1.0f - scalewidth) / 2.0f;
+            rect.y = 0;
+        }
+        camera.rect = rect;
     }
 }

@@ -1,0 +1,7 @@
+/// <summary>
+/// Keys of the values carried in a thrown-card packet.
+/// </summary>
+public enum cardIndices
+{
+    cardIndex = 1
+}
