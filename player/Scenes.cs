@@ -94,7 +94,11 @@ public static class Scenes
         if (Object.FindObjectOfType<Settings>() != null)
             return;
 
-        obj("Settings").AddComponent<Settings>();
+        // Editor values match the defaults Settings saves on a first run.
+        Settings settings = obj("Settings").AddComponent<Settings>();
+        settings.musicOnOff = true;
+        settings.effectsOnOff = true;
+        settings.background = 1;
 
         CardsSource cards = obj("CardsSource").AddComponent<CardsSource>();
         cards.rows = 4;
@@ -124,6 +128,9 @@ public static class Scenes
         gsm.loginAttemptTime = 1f;
         gsm.limitLoginAttempts = 5;
         gsm.loadSceneDelay = 3f;
+        // Unity serializes public strings as empty, never null.
+        gsm.ownDisplayName = "";
+        gsm.ownUserID = "";
         matchmaking(gs);
 
         obj("GoogleADSManager").AddComponent<GoogleADSManager>();
@@ -375,11 +382,11 @@ public static class Scenes
         fc.team2 = new Text[rows.Length];
         for (int i = 0; i < rows.Length; i++)
         {
-            fc.team1[i] = text(rows[i] + "1", finish);
-            fc.team2[i] = text(rows[i] + "2", finish);
+            fc.team1[i] = text(rows[i] + "Tu", finish);
+            fc.team2[i] = text(rows[i] + "Avversario", finish);
         }
-        fc.total1 = text("Partita1", finish);
-        fc.total2 = text("Partita2", finish);
+        fc.total1 = text("PartitaTu", finish);
+        fc.total2 = text("PartitaAvversario", finish);
         fc.manoText = text("Mano", finish);
         fc.winScoreText = text("Obiettivo", finish);
         Button continueButton = button("Continua", finish, "Continua");

@@ -30,7 +30,8 @@ public static class Shell
             UnityEngine.Random.InitState(seed.Value);
         Scenes.register();
         SceneManager.LoadScene(0);
-        frame();
+        frame();        // the load happens at the end of this frame
+        frame();        // the menu's first frame: Start hides the panels
     }
 
     public static void frame()
