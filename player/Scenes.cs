@@ -1,12 +1,10 @@
 // The host's part: builds scenes 0 (menu), 1 (match against the computer) and 2 (online match)
 // in code, as the Unity editor would have saved them: objects, components, field values, tags
 // and button wiring.
-using System.IO;
 using EZCameraShake;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static class Scenes

@@ -28,6 +28,7 @@ public class Server
     readonly string accountsFile;
     readonly double matchTimeout;
     readonly List<Account> accounts = new List<Account>();
+    readonly Dictionary<string, User> devices = new Dictionary<string, User>();   // guest users by device id
     readonly Dictionary<long, Account> recoveryTokens = new Dictionary<long, Account>();
     readonly Dictionary<string, List<Waiting>> queues = new Dictionary<string, List<Waiting>>();
     readonly Dictionary<string, Seat> seats = new Dictionary<string, Seat>();   // by access token
@@ -204,10 +205,14 @@ public class Server
 
     JsonObject deviceLogin(Conn conn, JsonObject req)
     {
-        var user = new User { id = RandomNumberGenerator.GetHexString(24, true) };
+        // A device logs in as the same guest each time; a new device makes a new user.
+        string device = str(req, "deviceId") ?? "";
+        bool newPlayer = !devices.TryGetValue(device, out User user);
+        if (newPlayer)
+            devices[device] = user = new User { id = RandomNumberGenerator.GetHexString(24, true) };
         login(conn, user);
-        log($"[login] device {str(req, "deviceId")} -> new user {user.id}");
-        return new JsonObject { ["userId"] = user.id, ["displayName"] = null, ["newPlayer"] = true };
+        log($"[login] device {device} -> {(newPlayer ? "new user" : "user")} {user.id}");
+        return new JsonObject { ["userId"] = user.id, ["displayName"] = user.displayName, ["newPlayer"] = newPlayer };
     }
 
     void login(Conn conn, User user)

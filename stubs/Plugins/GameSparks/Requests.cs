@@ -47,12 +47,14 @@ namespace GameSparks.Api.Requests
         public AuthenticationRequest SetScriptData(GSRequestData scriptData) => set("scriptData", scriptData?.data.DeepClone());
     }
 
-    // Guest login: a new device id each time, so each login makes a new user.
+    // Guest login: one device id for this process, so repeated logins give the same guest.
     public class DeviceAuthenticationRequest : GSTypedRequest<DeviceAuthenticationRequest, AuthenticationResponse>
     {
+        static readonly string deviceId = Guid.NewGuid().ToString("N");
+
         public DeviceAuthenticationRequest() : base(".DeviceAuthenticationRequest")
         {
-            request["deviceId"] = Guid.NewGuid().ToString("N");
+            request["deviceId"] = deviceId;
             request["deviceOS"] = Environment.OSVersion.Platform.ToString();
         }
     }
