@@ -151,8 +151,9 @@ public class Card : MonoBehaviour
         {
             cardScore = 1;
         }
-        // A small random jitter, so cards with equal weight rarely tie.
-        cardScore += Random.Range(-0.005f, 0.005f);
+        // A small jitter taken from the card itself, so cards with equal weight rarely tie and
+        // every client of an online match ranks the captures alike.
+        cardScore += (suit * 10 + value) * 0.0001f - 0.002f;
     }
 
     public void move(Vector2 to, float interval)

@@ -251,6 +251,7 @@ public class DealerMulti2vs2 : MonoBehaviour
                 clearBool(nextRoundsReceived);
                 deckMade = false;
                 deckSent = false;
+                readySent = false;
                 continueButton.interactable = true;
                 if (!isAnimating())
                 {

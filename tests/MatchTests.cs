@@ -125,7 +125,7 @@ public class MatchTests
     {
         // No card is dealt to the table, so two equal cards never lie there: a choice is between
         // sums. With this seed one comes up for the human within the match.
-        Play.start(26);
+        Play.start(34);
         Play.run("click Classica", "click Gioca11", "wait 0.1");
         DealerSingle2vs2 d = Play.dealer;
         Play.until(() => Play.active("Presa1"), "capture choice");
