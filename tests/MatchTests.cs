@@ -36,7 +36,7 @@ public class MatchTests
         Assert.Equal("Logging...", Online.text("Utente"));
         Assert.False(Online.interactable("Multiplayer") || Online.interactable("Login") || Online.interactable("Classifica"));
 
-        Play.run("click AssoPigliaTutto", "click Gioca21", "wait 0.1");
+        Online.run("click AssoPigliaTutto", "click Gioca21", "wait 0.1");
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal(1, GameMode.mode);
         Assert.Equal(21, Play.dealer.winScore);
@@ -64,7 +64,7 @@ public class MatchTests
         Play.start(3, screenHeight: 1200);
         Assert.Equal(0.9f, Camera.main.rect.height, 3);
         Assert.Equal(0.05f, Camera.main.rect.y, 3);
-        Play.run("click Classica", "click Gioca11", "wait 0.1");
+        Online.run("click Classica", "click Gioca11", "wait 0.1");
         DealerSingle2vs2 d = Play.dealer;
         Vector3 rest = Camera.main.transform.position;
         assertDealt(d);
@@ -73,7 +73,7 @@ public class MatchTests
         int hands = 0;
         System.Action watch = () =>
         {
-            string announced = Play.active("Annuncio") ? Play.text("Annuncio") : "";
+            string announced = Play.active("Annuncio") ? Online.text("Annuncio") : "";
             scopa |= announced == "Scopa!!!";
             settebello |= announced == "Settebello!!!";
             shaken |= Camera.main.transform.position != rest;
@@ -90,17 +90,17 @@ public class MatchTests
             string[] names = { "Scope", "Carte", "Primiera", "Settebello", "Denari", "Totale" };
             for (int i = 0; i < names.Length; i++)
             {
-                Assert.Equal(rows[i][0].ToString(), Play.text(names[i] + "Tu"));
-                Assert.Equal(rows[i][1].ToString(), Play.text(names[i] + "Avversario"));
+                Assert.Equal(rows[i][0].ToString(), Online.text(names[i] + "Tu"));
+                Assert.Equal(rows[i][1].ToString(), Online.text(names[i] + "Avversario"));
             }
-            int tu = int.Parse(Play.text("PartitaTu")), avversario = int.Parse(Play.text("PartitaAvversario"));
+            int tu = int.Parse(Online.text("PartitaTu")), avversario = int.Parse(Online.text("PartitaAvversario"));
             if (GameObject.Find("Continua").GetComponentInChildren<UnityEngine.UI.Text>().text == "Nuova Partita")
             {
                 Assert.True(System.Math.Max(tu, avversario) >= 11 && tu != avversario);
                 break;
             }
             Assert.True(System.Math.Max(tu, avversario) < 11 || tu == avversario);
-            Play.run("wait 0.5", "click Continua");
+            Online.run("wait 0.5", "click Continua");
             assertDealt(d);
         }
         Assert.True(hands >= 2);
@@ -110,12 +110,12 @@ public class MatchTests
         Assert.Contains("[ads] banner shown", Play.output.ToString());
 
         // Nuova Partita starts another match; leaving it asks first and shows an interstitial.
-        Play.run("wait 0.5", "click Continua");
+        Online.run("wait 0.5", "click Continua");
         assertDealt(d);
-        Assert.Equal("0", Play.text("Punti1"));
-        Play.run("key escape", "wait 0.1");
+        Assert.Equal("0", Online.text("Punti1"));
+        Online.run("key escape", "wait 0.1");
         Assert.True(Play.active("PopupPanel"));
-        Play.run("click PopupSi", "wait 0.1");
+        Online.run("click PopupSi", "wait 0.1");
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
         Assert.Contains("[ads] interstitial", Play.output.ToString());
     }
@@ -126,7 +126,7 @@ public class MatchTests
         // No card is dealt to the table, so two equal cards never lie there: a choice is between
         // sums. With this seed one comes up for the human within the match.
         Play.start(34);
-        Play.run("click Classica", "click Gioca11", "wait 0.1");
+        Online.run("click Classica", "click Gioca11", "wait 0.1");
         DealerSingle2vs2 d = Play.dealer;
         Play.until(() => Play.active("Presa1"), "capture choice");
         Assert.False(Play.active("Presa2"));
@@ -135,7 +135,7 @@ public class MatchTests
         Card[] other = table.Where(c => label("Presa0").Split(" + ").Contains(c.name)).ToArray();
         Assert.Equal(2, chosen.Length);
         Assert.Equal(2, other.Length);
-        Play.run("click Presa1");
+        Online.run("click Presa1");
         Play.until(() => d.gameState == GameState.turn && d.turn == 1, "capture");
         Assert.All(chosen, c => Assert.Equal(d.score[0].transform, c.transform.parent));
         Assert.All(other, c => Assert.Equal(d.table.transform, c.transform.parent));
@@ -145,25 +145,25 @@ public class MatchTests
     public void leavingAsksAndPopupsPause()
     {
         Play.start(2);
-        Play.run("click Classica", "click Gioca11", "wait 0.1");
+        Online.run("click Classica", "click Gioca11", "wait 0.1");
         DealerSingle2vs2 d = Play.dealer;
         Play.until(() => d.gameState == GameState.turn && d.turn != 0, "computer's turn");
         int held = d.hand[d.turn].cards.Count;
 
-        Play.run("key escape", "wait 3");
+        Online.run("key escape", "wait 3");
         Assert.True(Play.active("PopupPanel"));
         Assert.True(d.pause);
         Assert.Equal(held, d.hand[d.turn].cards.Count);
-        Play.run("click PopupNo", "wait 0.1");
+        Online.run("click PopupNo", "wait 0.1");
         Assert.False(Play.active("PopupPanel"));
 
-        Play.run("click Impostazioni", "wait 3");
+        Online.run("click Impostazioni", "wait 3");
         Assert.True(d.pause);
         Assert.Equal(held, d.hand[d.turn].cards.Count);
-        Play.run("click ChiudiImpostazioni", "wait 3");
+        Online.run("click ChiudiImpostazioni", "wait 3");
         Assert.True(d.hand[1].cards.Count + d.hand[2].cards.Count + d.hand[3].cards.Count < 30);
 
-        Play.run("key escape", "wait 0.1", "click PopupSi", "wait 0.1");
+        Online.run("key escape", "wait 0.1", "click PopupSi", "wait 0.1");
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
     }
 
@@ -171,25 +171,25 @@ public class MatchTests
     public void settingsSwitchAndAreSaved()
     {
         Play.start(1);
-        Play.run("click Impostazioni", "wait 0.1");
+        Online.run("click Impostazioni", "wait 0.1");
         Assert.Equal("Napoletane", Online.text("MazzoNome"));
-        Play.run("click MazzoPrec", "wait 0.1");
+        Online.run("click MazzoPrec", "wait 0.1");
         Assert.Equal("Trevisane", Online.text("MazzoNome"));
-        Play.run("click MazzoSucc", "click MazzoSucc", "wait 0.1");
+        Online.run("click MazzoSucc", "click MazzoSucc", "wait 0.1");
         Assert.Equal("Milanesi", Online.text("MazzoNome"));
         string background = Online.text("SfondoNome");
-        Play.run("click SfondoSucc", "wait 0.1");
+        Online.run("click SfondoSucc", "wait 0.1");
         Assert.NotEqual(background, Online.text("SfondoNome"));
 
-        Play.run("click Musica", "click Effetti", "wait 0.1");
+        Online.run("click Musica", "click Effetti", "wait 0.1");
         Assert.Equal(0, AudioManager.instance.musicSource.volume);
         AudioManager.instance.PlaySingle(AudioManager.instance.cardSlide);
         Assert.DoesNotContain("[audio]", Play.output.ToString());
-        Play.run("click Effetti", "wait 0.1");
+        Online.run("click Effetti", "wait 0.1");
         AudioManager.instance.PlaySingle(AudioManager.instance.cardSlide);
         Assert.Contains("[audio] cardSlide", Play.output.ToString());
 
-        Play.run("click ChiudiImpostazioni", "wait 0.1");
+        Online.run("click ChiudiImpostazioni", "wait 0.1");
         string dataDir = Application.persistentDataPath;
         Assert.Contains("\"musicOnOff\":false", File.ReadAllText(Path.Combine(dataDir, "settings.gd")));
 
@@ -219,17 +219,17 @@ public class MatchTests
         };
         int n = matchesUntilPopup();
         Assert.InRange(n, 3, 5);
-        Play.run("click Dopo", "wait 0.1");
+        Online.run("click Dopo", "wait 0.1");
         Assert.False(Play.active("Vota"));
         Assert.Equal(0, RateMyApp.instance.counter);
 
         Assert.InRange(matchesUntilPopup(), 3, 5);
-        Play.run("click Vota", "wait 0.1");
+        Online.run("click Vota", "wait 0.1");
         Assert.False(Play.active("Vota"));
         Assert.Contains("[url] https://play.google.com/store/apps/details?id=", Play.output.ToString());
 
         Assert.InRange(matchesUntilPopup(), 3, 5);
-        Play.run("click Mai", "wait 0.1");
+        Online.run("click Mai", "wait 0.1");
         Assert.False(Play.active("Vota"));
 
         // Never again, also after a restart.

@@ -35,12 +35,6 @@ static class Play
         get { return UnityEngine.Object.FindObjectOfType<DealerSingle2vs2>(); }
     }
 
-    public static void run(params string[] commands)
-    {
-        foreach (string c in commands)
-            Xunit.Assert.Equal("", Shell.execute(c, out _));
-    }
-
     /// <summary>One frame of play: the human's move when it is its turn, else a plain frame.</summary>
     public static void step()
     {
@@ -72,14 +66,9 @@ static class Play
         return GameObject.Find(name) != null;
     }
 
-    public static string text(string name)
-    {
-        return GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
-    }
-
     /// <summary>Goes to a match to 11 and straight back to the menu.</summary>
     public static void startAndLeaveMatch()
     {
-        run("click Gioca11", "wait 0.1", "key escape", "wait 0.1", "click PopupSi", "wait 0.5");
+        Online.run("click Gioca11", "wait 0.1", "key escape", "wait 0.1", "click PopupSi", "wait 0.5");
     }
 }
