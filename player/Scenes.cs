@@ -214,7 +214,9 @@ public static class Scenes
         // of every button under it.
         GameObject multi = panel("MultiplayerPanel", null, "SubMenu1");
         LoginRegistration login = obj("LoginRegistration").AddComponent<LoginRegistration>();
-        PasswordRestore restore = obj("PasswordRestore").AddComponent<PasswordRestore>();
+        // The restore component sits on its canvas, so that closing the canvas runs its OnDisable.
+        GameObject pr = panel("passwordRestoreCanvas", obj("PasswordRestore"), "SubMenu1");
+        PasswordRestore restore = pr.AddComponent<PasswordRestore>();
         SettingsMenu set = settings();
 
         ui.loginButton = button("Login", menu, "Accedi", login.showLogin);
@@ -244,8 +246,7 @@ public static class Scenes
 
         restore.fadeInterval = fade;
         restore.darkGreen = new Color(0f, 0.5f, 0f, 1f);
-        restore.passwordRestoreCanvas = panel("passwordRestoreCanvas", restore.gameObject, "SubMenu1");
-        GameObject pr = restore.passwordRestoreCanvas;
+        restore.passwordRestoreCanvas = pr;
         restore.email = input("Email", pr);
         button("InviaEmail", pr, "Invia token", restore.sendEmail);
         restore.token = input("Token", pr);
@@ -400,7 +401,7 @@ public static class Scenes
         SettingsMenu set = settings();
         button("Impostazioni", null, "Impostazioni", set.open);
 
-        TextMeshProUGUI status = online ? tmp("StatoOnline", null) : null;
+        TextMeshProUGUI status = online ? tmp("StatoOnline", finish) : null;
 
         camera(true, submitted.gameObject);
 

@@ -381,7 +381,7 @@ public class DealerMulti2vs2 : MonoBehaviour
 
                         if ((parziale1 > parziale2 && parziale1 >= winScore) || (parziale2 > parziale1 && parziale2 >= winScore))
                         {
-                            if (parziale1 > parziale2)
+                            if ((parziale1 > parziale2) == (ownIndex == 0 || ownIndex == 2))
                             {
                                 AudioManager.instance.PlaySingle(AudioManager.instance.applause);
                             }

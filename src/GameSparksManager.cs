@@ -381,6 +381,8 @@ public class GameSparksManager : MonoBehaviour
     private void OnMatchFound(MatchFoundMessage _message)
     {
         onlineState = 1;
+        // The match codes carry only the target: an online match plays the classic rules.
+        GameMode.mode = 0;
 
         // Other short codes keep the previous winScore.
         switch (_message.MatchShortCode)

@@ -60,5 +60,6 @@ public class Popup : MonoBehaviour
     public static void onYesClick()
     {
         SceneManager.LoadScene(0);
+        GameSparksManager.instance.onlineState = 0;
     }
 }

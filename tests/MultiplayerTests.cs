@@ -114,6 +114,9 @@ public class MultiplayerTests
             string[][] seen = new string[4][];
             for (int i = 0; i < 4; i++)
             {
+                // The first has chosen the ace rule in the menu; online the rules are classic.
+                if (i == 0)
+                    players[i].send("click AssoPigliaTutto");
                 players[i].send("click Multiplayer", "click Online11");
                 until(new[] { players[i] }, p => p.get("MatchmakingTitolo") != null, "matchmaking panel");
             }
@@ -195,7 +198,7 @@ public class MultiplayerTests
             players[2].send("click Continua");
             players[3].send("click Continua");
             until(players, p => Enumerable.Range(0, 4).Sum(s => count(p.get("Hand" + s))) == 40
-                                && p.get("PartitaTu") == null, "next hand dealt", 20);
+                                && p.get("PartitaTu") == null && p.get("StatoOnline") == null, "next hand dealt", 20);
 
             // One leaves: the others are told, in a popup during a hand.
             players[3].send("quit");

@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -62,6 +64,10 @@ public class SignInTests
             Online.waitFor(() => GameSparksManager.instance.auth && Online.interactable("Login"), "guest login");
             Online.run("click Login", "click PasswordDimenticata", "wait 0.1", "type Email nessuno@example.com", "click InviaEmail");
             Online.waitFor(() => Online.text("PasswordInfo") == "Email non trovata.", "unknown email");
+            // Closing the panel clears it.
+            Online.run("click ChiudiPassword", "wait 0.5", "click PasswordDimenticata", "wait 0.1");
+            Assert.Equal("", GameObject.Find("Email").GetComponent<InputField>().text);
+            Assert.Equal("", Online.text("PasswordInfo"));
 
             Online.run("type Email lucia@example.com", "click InviaEmail");
             Online.waitFor(() => Online.text("PasswordInfo") == "Token inviato. (Controlla lo spam)", "token sent");
@@ -73,6 +79,10 @@ public class SignInTests
             Assert.Equal("La password deve essere lunga almeno 6 caratteri.", Online.text("PasswordInfo"));
             Online.run("type Token 1" + token, "type NuovaPassword nuova12", "type ConfermaPassword nuova12", "click Reimposta");
             Online.waitFor(() => Online.text("PasswordInfo") == "Token errato.", "wrong token");
+            Online.run("type Token " + token + ".9", "click Reimposta");
+            Online.waitFor(() => online.serverLog.Any(l => l.Contains("wrong token " + token + ".9")), "token with a decimal part");
+            Online.run("wait 0.2");
+            Assert.Equal("Token errato.", Online.text("PasswordInfo"));
             Online.run("type Token " + token, "type NuovaPassword nuova12", "type ConfermaPassword nuova12", "click Reimposta");
             Online.waitFor(() => Online.text("PasswordInfo") == "Password modificata con successo!", "password changed");
 

@@ -262,7 +262,7 @@ public class Server
             {
                 double? token = number(script["token"]);
                 string password = str(script, "password");
-                if (token == null || !recoveryTokens.TryGetValue((long)token.Value, out Account account))
+                if (token == null || token.Value != Math.Floor(token.Value) || !recoveryTokens.TryGetValue((long)token.Value, out Account account))
                 {
                     log($"[password] reset refused: wrong token {token}");
                     return error("token", "INVALID");
