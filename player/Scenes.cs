@@ -215,7 +215,7 @@ public static class Scenes
         GameObject multi = panel("MultiplayerPanel", null, "SubMenu1");
         LoginRegistration login = obj("LoginRegistration").AddComponent<LoginRegistration>();
         // The restore component sits on its canvas, so that closing the canvas runs its OnDisable.
-        GameObject pr = panel("passwordRestoreCanvas", obj("PasswordRestore"), "SubMenu1");
+        GameObject pr = panel("passwordRestoreCanvas", null, "SubMenu1");
         PasswordRestore restore = pr.AddComponent<PasswordRestore>();
         SettingsMenu set = settings();
 
