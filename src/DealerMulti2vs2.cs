@@ -603,14 +603,11 @@ public class DealerMulti2vs2 : MonoBehaviour
             {
                 if (hand[0].cards.Count + hand[1].cards.Count + hand[2].cards.Count + hand[3].cards.Count > 0)
                 {
-                    if (turn == 0)
+                    //sceglie solo chi ha tirato, gli altri aspettano la sua scelta (PacketCodes.selectedTrick)
+                    scoreSubmitted = true;
+                    if (turn == ownIndex)
                     {
-                        scoreSubmitted = true;
                         selectTrick.showSelectTrick(c1);
-                    }
-                    else
-                    {
-                        StartCoroutine(co_submitTrick(c1.maximumScoreComb, score[player], scoreSubmittedInterval));
                     }
                 }
                 else
@@ -623,14 +620,10 @@ public class DealerMulti2vs2 : MonoBehaviour
             {
                 if (hand[0].cards.Count + hand[1].cards.Count + hand[2].cards.Count + hand[3].cards.Count > 0)
                 {
-                    if (turn == 0)
+                    scoreSubmitted = true;
+                    if (turn == ownIndex)
                     {
-                        scoreSubmitted = true;
                         selectTrick.showSelectTrick(combination);
-                    }
-                    else
-                    {
-                        StartCoroutine(co_submitTrick(combination.maximumScoreComb, score[player], scoreSubmittedInterval));
                     }
                 }
 
@@ -645,6 +638,14 @@ public class DealerMulti2vs2 : MonoBehaviour
 
     public void trickSelected(Card[] cardSelected)
     {
+        using (RTData trick = RTData.Get())
+        {
+            for (int i = 0; i < cardSelected.Length; i++)
+            {
+                trick.SetInt((uint)(i + 1), cardSelected[i].suit * 10 + cardSelected[i].value);
+            }
+            GameSparksManager.instance.sendPacket(PacketCodes.selectedTrick, GameSparksRT.DeliveryIntent.RELIABLE, trick);
+        }
         StartCoroutine(co_submitTrick(cardSelected, score[turn], scoreSubmittedInterval));
     }
 
@@ -802,6 +803,7 @@ public class DealerMulti2vs2 : MonoBehaviour
                     card.transform.parent = table.transform;
 
                     cardThrown = true;
+                    break;
 
                 }
             }
@@ -1080,6 +1082,16 @@ public class DealerMulti2vs2 : MonoBehaviour
 
             StartCoroutine(changeState(GameState.evaluating));
 
+        }
+        else if (_packet.OpCode == PacketCodes.selectedTrick)
+        {
+            //la presa scelta da chi ha tirato, carta per carta
+            List<Card> trick = new List<Card>();
+            for (uint i = 1; _packet.Data.GetInt(i) != null; i++)
+            {
+                trick.Add(table.GetComponentsInChildren<Card>().First(c => c.suit * 10 + c.value == _packet.Data.GetInt(i)));
+            }
+            StartCoroutine(co_submitTrick(trick.ToArray(), score[turn], scoreSubmittedInterval));
         }
         else if (_packet.OpCode == PacketCodes.nextRound)
         {

@@ -191,7 +191,7 @@ public class DealerSingle2vs2 : MonoBehaviour
         for(int i = 1; i < 4; i++)
         {
             // Choose a random number
-            int k = Random.Range(0, nameList.Count - 1);
+            int k = Random.Range(0, nameList.Count);
             playerNames[i] = nameList[k];
             nameList.RemoveAt(k);
         }
@@ -685,8 +685,7 @@ public class DealerSingle2vs2 : MonoBehaviour
     }
 
     /// <summary>
-    /// A held mouse button over a card throws it. The loop can set more than one card while
-    /// cardThrown is only checked the next frame.
+    /// A held mouse button over a card throws it, one card a frame.
     /// </summary>
     void pickMove()
     {
@@ -700,6 +699,7 @@ public class DealerSingle2vs2 : MonoBehaviour
 
                     card.transform.parent = table.transform;
                     cardThrown = true;
+                    break;
                 }
             }
         }
@@ -795,10 +795,9 @@ public class DealerSingle2vs2 : MonoBehaviour
         nameList = new List<string>();
         nameList = namesFile.text.Split('\n').ToList<string>();
 
-        // Cuts the last character of each line, which assumes every line ends with a carriage
-        // return as well as the newline.
+        // Cuts the carriage return that ends each line but the last.
         for(int i =0; i < nameList.Count; i++)
-            nameList[i] = nameList[i].Substring(0, nameList[i].Length - 1);
+            nameList[i] = nameList[i].TrimEnd('\r');
     }
 
     void sortCards()

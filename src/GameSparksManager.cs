@@ -71,9 +71,9 @@ public class GameSparksManager : MonoBehaviour
         }
         else
         {
-            // Destroy is deferred, so a duplicate still runs the rest of Start, including the
-            // listener subscriptions below.
+            // Destroy is deferred, so a duplicate returns before the listener subscriptions below.
             Destroy(this.gameObject);
+            return;
         }
 
         DontDestroyOnLoad(gameObject);
@@ -232,19 +232,26 @@ public class GameSparksManager : MonoBehaviour
 
     public bool loadLoginData()
     {
-        // Returns true whenever the file exists, whatever the credentials hold.
+        // Returns true whenever the file exists and can be read, whatever the credentials hold.
         if (File.Exists(Application.persistentDataPath + "/login.gd"))
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new LoginDataBinder();
-            FileStream file = File.Open(Application.persistentDataPath + "/login.gd", FileMode.Open);
-
-            loginData = (LoginData)bf.Deserialize(file);
+            using (FileStream file = File.Open(Application.persistentDataPath + "/login.gd", FileMode.Open))
+            {
+                try
+                {
+                    loginData = (LoginData)bf.Deserialize(file);
+                }
+                catch (SerializationException)
+                {
+                    // An unreadable file: the device login goes on as if there were none.
+                    return false;
+                }
+            }
 
             username = loginData.username;
             password = loginData.password;
-
-            file.Close();
 
             return true;
         }
@@ -301,6 +308,11 @@ public class GameSparksManager : MonoBehaviour
         Debug.Log("GSM| Creating New RT Session Instance...");
         sessionInfo = _info;
 
+        // The previous match's component, already disconnected, is removed first.
+        if (gameSparksRTUnity != null)
+        {
+            Destroy(gameSparksRTUnity);
+        }
         gameSparksRTUnity = gameObject.AddComponent<GameSparksRTUnity>();
 
         // Configure takes a FindMatchResponse, so one is built from the session's port, host and
@@ -474,6 +486,7 @@ class PacketCodes
     public const int turnReady = 3;
     public const int thrownCard = 4;
     public const int nextRound = 5;
+    public const int selectedTrick = 6;
 }
 
 sealed class LoginDataBinder : SerializationBinder

@@ -53,11 +53,15 @@ public class GoogleADSManager : MonoBehaviour
 
     public void requestInterstitial()
     {
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
+        }
         interstitial = new InterstitialAd(interstitialID);
         AdRequest req = new AdRequest.Builder().Build();
         interstitial.LoadAd(req);
-        // Each request builds a new ad object, so the close handler is attached to that new
-        // object, and closing it loads the next ad.
+        // Each request destroys the old ad object and builds a new one, so the close handler is
+        // attached to that new object, and closing it loads the next ad.
         interstitial.OnAdClosed += HandleOnAdClosed;
      
     }

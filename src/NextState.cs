@@ -95,9 +95,9 @@ public class NextState
                 // sweeps the table: one point for the scopa.
                 if (subEval.maximumScoreComb.Length - 1 == subTable.cards.Count)
                 {
-                    // In mode 1 no scopa is added when the thrown card has value 0; co_submitTrick
+                    // In mode 1 no scopa is added when the reply card has value 0; co_submitTrick
                     // applies the same rule.
-                    if(GameMode.mode != 1 || throwCard.value != 0)
+                    if(GameMode.mode != 1 || card.value != 0)
                         opponentScore += 1;
                 }
 

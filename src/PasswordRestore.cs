@@ -87,7 +87,14 @@ public class PasswordRestore : MonoBehaviour
         {
             if(password.text.Length >= 6)
             {
-                GSRequestData scriptData = new GSRequestData().AddString("action", "resetPassword").AddNumber("token", Convert.ToDouble(token.text)).AddString("password", password.text);
+                double tokenNumber;
+                if(!double.TryParse(token.text, out tokenNumber))          //a token that is not a number is wrong too
+                {
+                    infoText.text = "Token errato.";
+                    infoText.color = Color.red;
+                    return;
+                }
+                GSRequestData scriptData = new GSRequestData().AddString("action", "resetPassword").AddNumber("token", tokenNumber).AddString("password", password.text);
                 new AuthenticationRequest()
                 .SetScriptData(scriptData)
                 .SetUserName(string.Empty)

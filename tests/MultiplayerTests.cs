@@ -105,7 +105,7 @@ public class MultiplayerTests
         try
         {
             for (int i = 0; i < 4; i++)
-                players[i] = new Player(dll, Path.Combine(root, "p" + i), 11 + i, server.port);
+                players[i] = new Player(dll, Path.Combine(root, "p" + i), 31 + i, server.port);
 
             // Signed in as guests ("User:\nxxxxxx (Ospite)"), then they join match11 one by one.
             until(players, p => p.get("Utente")?.EndsWith(" (Ospite)") == true, "guest sign-in");
@@ -142,15 +142,22 @@ public class MultiplayerTests
                 Assert.Equal(Enumerable.Range(0, 4).Select(j => bySeat[(players[i].seat + j) % 4]), seen[i]);
 
             // 40 throws. Before each, all four are in the same turn with the same cards: hands and
-            // piles counted per seat, the table by name. A capture choice (SelectTrick, shown to
-            // every client when seat 0 may choose) is answered with Presa0 wherever it shows.
+            // piles counted per seat, the table by name. A capture choice (SelectTrick) shows to
+            // the thrower alone, who takes the last capture offered; the others follow it.
+            Player thrower = null;
+            int choices = 0;
             for (int k = 0; k < 40; k++)
             {
                 string[] state = new string[4];
                 until(players, p =>
                 {
-                    if (p.screen.Any(l => l.StartsWith("[Presa0]")))
-                        p.send("click Presa0");
+                    string choice = p.screen.LastOrDefault(l => l.StartsWith("[Presa"));
+                    if (choice != null)
+                    {
+                        Assert.Same(thrower, p);
+                        p.send("click " + choice.Substring(1, choice.IndexOf(']') - 1));
+                        choices++;
+                    }
                     string turn = p.screen.FirstOrDefault(l => l.StartsWith("Turno") && l.EndsWith(": turno"));
                     string table = p.get("Table");
                     if (turn == null || table.Contains("coperte") || p.get("SubmittedScore") != "vuoto"
@@ -163,9 +170,10 @@ public class MultiplayerTests
                 }, "turn " + k);
                 Assert.All(state, s => Assert.Equal(state[0], s));
 
-                Player thrower = players.First(p => state[0].StartsWith("Turno" + p.seat));
+                thrower = players.First(p => state[0].StartsWith("Turno" + p.seat));
                 string own = thrower.get("Hand" + thrower.seat);
-                string card = own.Split(", ")[0];
+                string[] cards = own.Split(", ");
+                string card = cards[cards.Length / 2];
                 Stopwatch clock = Stopwatch.StartNew();
                 while (thrower.get("Hand" + thrower.seat) == own)
                 {
@@ -176,6 +184,7 @@ public class MultiplayerTests
                 }
                 Assert.Equal(count(own) - 1, count(thrower.get("Hand" + thrower.seat)));
             }
+            Assert.True(choices > 0, "no capture choice in this hand");
 
             // The result: team 1 (seats 0 and 2) is "Tu" for players 0 and 2, "Avversario" for 1, 3.
             until(players, p => p.get("PartitaTu") != null && p.screen.Any(l => l.StartsWith("[Continua] ")), "finish canvas");

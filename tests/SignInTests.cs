@@ -32,6 +32,9 @@ public class SignInTests
     {
         using (Online online = new Online())
         {
+            // An unreadable login.gd: the guest signs in all the same, and the login below replaces it.
+            File.WriteAllText(Path.Combine(online.dataDir, "login.gd"), "non leggibile");
+            online.start();
             Online.waitFor(() => GameSparksManager.instance.loggedAsGuest && Online.interactable("Login"), "guest login");
             Online.run("click Login", "wait 0.5", "type Username mario", "type Password abc", "click Accedi");
             Assert.Equal("La password deve essere lunga almeno 6 caratteri.", Online.text("LoginInfo"));
@@ -85,6 +88,9 @@ public class SignInTests
             Assert.Equal("Token errato.", Online.text("PasswordInfo"));
             Online.run("type Token " + token, "type NuovaPassword nuova12", "type ConfermaPassword nuova12", "click Reimposta");
             Online.waitFor(() => Online.text("PasswordInfo") == "Password modificata con successo!", "password changed");
+            // A token that is not a number is wrong as well.
+            Online.run("type Token abc", "type NuovaPassword nuova12", "type ConfermaPassword nuova12", "click Reimposta");
+            Assert.Equal("Token errato.", Online.text("PasswordInfo"));
 
             Online.run("click ChiudiPassword", "wait 0.5", "type Username lucia", "type Password nuova12", "click Accedi");
             Online.waitFor(() => Online.text("Utente") == "User:\nlucia", "login with the new password");

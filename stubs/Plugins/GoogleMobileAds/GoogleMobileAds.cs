@@ -85,5 +85,12 @@ namespace GoogleMobileAds.Api
             loaded = false;
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
+
+        // Releases the ad: it no longer shows nor raises its events.
+        public void Destroy()
+        {
+            loaded = false;
+            OnAdClosed = null;
+        }
     }
 }
