@@ -143,7 +143,7 @@ public class MultiplayerTests
 
             // 40 throws. Before each, all four are in the same turn with the same cards: hands and
             // piles counted per seat, the table by name. A capture choice (SelectTrick) shows to
-            // the thrower alone, who takes the last capture offered; the others follow it.
+            // the thrower alone, who takes Presa0 (here not the highest-scoring one); the others follow.
             Player thrower = null;
             int choices = 0;
             for (int k = 0; k < 40; k++)
@@ -151,11 +151,10 @@ public class MultiplayerTests
                 string[] state = new string[4];
                 until(players, p =>
                 {
-                    string choice = p.screen.LastOrDefault(l => l.StartsWith("[Presa"));
-                    if (choice != null)
+                    if (p.screen.Any(l => l.StartsWith("[Presa0]")))
                     {
                         Assert.Same(thrower, p);
-                        p.send("click " + choice.Substring(1, choice.IndexOf(']') - 1));
+                        p.send("click Presa0");
                         choices++;
                     }
                     string turn = p.screen.FirstOrDefault(l => l.StartsWith("Turno") && l.EndsWith(": turno"));
