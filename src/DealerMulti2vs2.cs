@@ -1086,10 +1086,11 @@ public class DealerMulti2vs2 : MonoBehaviour
         else if (_packet.OpCode == PacketCodes.selectedTrick)
         {
             //la presa scelta da chi ha tirato, carta per carta
+            Card[] onTable = table.GetComponentsInChildren<Card>();
             List<Card> trick = new List<Card>();
-            for (uint i = 1; _packet.Data.GetInt(i) != null; i++)
+            for (uint i = 1; _packet.Data.GetInt(i) is int code; i++)
             {
-                trick.Add(table.GetComponentsInChildren<Card>().First(c => c.suit * 10 + c.value == _packet.Data.GetInt(i)));
+                trick.Add(onTable.First(c => c.suit * 10 + c.value == code));
             }
             StartCoroutine(co_submitTrick(trick.ToArray(), score[turn], scoreSubmittedInterval));
         }
