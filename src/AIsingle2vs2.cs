@@ -49,7 +49,7 @@ public class AIsingle2vs2 : MonoBehaviour
         float[] opponentScores = new float[nextStates.Count];
 
         //tiro prima con la probabilità di fare scopa (punti probabili)
-        float[] sPs = new float[nextStates.Count];
+        float[] scopaProbabilities = new float[nextStates.Count];
 
         //tiro secondo il delta score (punti probabili dell'avversario)
         float[] deltaScores = new float[nextStates.Count];
@@ -60,7 +60,7 @@ public class AIsingle2vs2 : MonoBehaviour
         {
             scores[index] = nextState.ownScore;
             opponentScores[index] = nextState.highestScoreForTheOpponent;
-            sPs[index] = nextState.scopaProbability;
+            scopaProbabilities[index] = nextState.scopaProbability;
             deltaScores[index] = nextState.deltaScore;
             indexes[index] = index;
             index++;
@@ -71,7 +71,7 @@ public class AIsingle2vs2 : MonoBehaviour
         // reply goes first.
         if (dealer.table.cards.Count == 0)
         {
-            Array.Sort(sPs, indexes);
+            Array.Sort(scopaProbabilities, indexes);
             Debug.Log("asd");
         }
         else

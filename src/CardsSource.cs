@@ -12,7 +12,7 @@ public class CardsSource : MonoBehaviour
     public Sprite cardBack;
     public Sprite[,] cards;
 
-    private Sprite cardsSource;
+    private Sprite cardsSheet;
 
     public int rows, columns;
 
@@ -68,31 +68,31 @@ public class CardsSource : MonoBehaviour
         switch (cardsType)
         {
             case (1):
-                cardsSource = Resources.Load<Sprite>("Textures/cards/milanesi");
+                cardsSheet = Resources.Load<Sprite>("Textures/cards/milanesi");
                 cardsName = "Milanesi";
                 break;
             case (2):
-                cardsSource = Resources.Load<Sprite>("Textures/cards/piacentine");
+                cardsSheet = Resources.Load<Sprite>("Textures/cards/piacentine");
                 cardsName = "Piacentine";
                 break;
             case (3):
-                cardsSource = Resources.Load<Sprite>("Textures/cards/sarde");
+                cardsSheet = Resources.Load<Sprite>("Textures/cards/sarde");
                 cardsName = "Sarde";
                 break;
             case (4):
-                cardsSource = Resources.Load<Sprite>("Textures/cards/siciliane");
+                cardsSheet = Resources.Load<Sprite>("Textures/cards/siciliane");
                 cardsName = "Siciliane";
                 break;
             case (5):
-                cardsSource = Resources.Load<Sprite>("Textures/cards/bergamasche");
+                cardsSheet = Resources.Load<Sprite>("Textures/cards/bergamasche");
                 cardsName = "Bergamasche";
                 break;
             case (6):
-                cardsSource = Resources.Load<Sprite>("Textures/cards/trevisane");
+                cardsSheet = Resources.Load<Sprite>("Textures/cards/trevisane");
                 cardsName = "Trevisane";
                 break;
             default:
-                cardsSource = Resources.Load<Sprite>("Textures/cards/napoletane");
+                cardsSheet = Resources.Load<Sprite>("Textures/cards/napoletane");
                 cardsName = "Napoletane";
                 break;
         }
@@ -106,14 +106,14 @@ public class CardsSource : MonoBehaviour
         // tall sheet over 4 rows gives 250 px cells, and leftover pixels are dropped. The Rect
         // origin is the bottom-left of the texture, so row 0 is the bottom row.
         cards = new Sprite[rows, columns];
-        float h = (cardsSource.texture.height / rows);
-        float w = (cardsSource.texture.width / columns);
+        float h = (cardsSheet.texture.height / rows);
+        float w = (cardsSheet.texture.width / columns);
         for (int i = 0; i < columns; i++)
         {
             for (int i2 = 0; i2 < rows; i2++)
             {
                 Rect r = new Rect((i * w), (i2 * h), w, h);
-                cards[i2, i] = Sprite.Create(cardsSource.texture, r, Vector2.one / 2);
+                cards[i2, i] = Sprite.Create(cardsSheet.texture, r, Vector2.one / 2);
             }
         }
     }

@@ -540,18 +540,18 @@ public class DealerMulti2vs2 : MonoBehaviour
     void submitTrick(Combination combination, int player)
     {
 
-        Combination c1 = new Combination();
-        c1.comb = new List<Card[]>();
+        Combination filteredCombination = new Combination();
+        filteredCombination.comb = new List<Card[]>();
 
-        foreach (Card[] preda in combination.comb)
+        foreach (Card[] trick in combination.comb)
         {
-            if (preda.Length == 2)
+            if (trick.Length == 2)
             {
-                c1.comb.Add(preda);
+                filteredCombination.comb.Add(trick);
             }
         }
 
-        c1.setMaximumScoreComb();
+        filteredCombination.setMaximumScoreComb();
 
 
 
@@ -587,7 +587,7 @@ public class DealerMulti2vs2 : MonoBehaviour
         {
             lastTrick = player;
 
-            if (c1.comb.Count == 1)
+            if (filteredCombination.comb.Count == 1)
             {
                 if (hand[0].cards.Count + hand[1].cards.Count + hand[2].cards.Count + hand[3].cards.Count > 0)
                 {
@@ -599,7 +599,7 @@ public class DealerMulti2vs2 : MonoBehaviour
                 }
 
             }
-            else if (c1.comb.Count > 1)
+            else if (filteredCombination.comb.Count > 1)
             {
                 if (hand[0].cards.Count + hand[1].cards.Count + hand[2].cards.Count + hand[3].cards.Count > 0)
                 {
@@ -607,7 +607,7 @@ public class DealerMulti2vs2 : MonoBehaviour
                     scoreSubmitted = true;
                     if (turn == ownIndex)
                     {
-                        selectTrick.showSelectTrick(c1);
+                        selectTrick.showSelectTrick(filteredCombination);
                     }
                 }
                 else
@@ -899,17 +899,17 @@ public class DealerMulti2vs2 : MonoBehaviour
 
     void checkOpponentReady()
     {
-        bool OpponentsReady = true;
+        bool allReady = true;
 
         for (int i = 0; i < opponentsReady.Length; i++)
         {
             if (!opponentsReady[i])
             {
-                OpponentsReady = false;
+                allReady = false;
             }
         }
 
-        opponentReady = OpponentsReady;
+        opponentReady = allReady;
     }
 
     void checkNextRound()
@@ -1060,14 +1060,14 @@ public class DealerMulti2vs2 : MonoBehaviour
         else if (_packet.OpCode == PacketCodes.thrownCard)
         {
             int senderIndex = GameSparksManager.instance.findIndexByPeer(_packet.Sender);
-            int? playedIndex = _packet.Data.GetInt((uint)cardIndices.cardIndex);
+            int? playedCode = _packet.Data.GetInt((uint)cardIndices.cardIndex);
 
-            if (senderIndex < 0 || senderIndex >= hand.Length || senderIndex != turn || playedIndex == null)
+            if (senderIndex < 0 || senderIndex >= hand.Length || senderIndex != turn || playedCode == null)
             {
                 return;
             }
 
-            int cardPosition = hand[senderIndex].cards.FindIndex(c => c.suit * 10 + c.value == playedIndex);
+            int cardPosition = hand[senderIndex].cards.FindIndex(c => c.suit * 10 + c.value == playedCode);
 
             if (cardPosition < 0 || cardPosition >= hand[senderIndex].cards.Count)
             {

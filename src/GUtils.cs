@@ -352,13 +352,13 @@ public class GUtils : MonoBehaviour
             switch(c.suit)
             {
                 case 0:
-                if(c.primieraScore > spadeval)
-                    spadeval = c.primieraScore;
+                if(c.primieraScore > bastonival)
+                    bastonival = c.primieraScore;
                 break;
 
                 case 1:
-                if(c.primieraScore > bastonival)
-                    bastonival = c.primieraScore;
+                if(c.primieraScore > spadeval)
+                    spadeval = c.primieraScore;
                 break;
 
                 case 2:

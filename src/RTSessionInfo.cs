@@ -8,14 +8,14 @@ using GameSparks.Api.Messages;
 public class RTSessionInfo
 {
     private string hostURL;
-    private string acccessToken;
+    private string accessToken;
     private int portID;
     private List<RTPlayer> playerList = new List<RTPlayer>();
 
     public RTSessionInfo(MatchFoundMessage message)
     {
         hostURL = message.Host;
-        acccessToken = message.AccessToken;
+        accessToken = message.AccessToken;
         portID = (int)message.Port.GetValueOrDefault();
         foreach (MatchFoundMessage._Participant p in message.Participants)
         {
@@ -24,7 +24,7 @@ public class RTSessionInfo
     }
 
     public string GetHostURL() { return hostURL; }
-    public string GetAccessToken() { return acccessToken; }
+    public string GetAccessToken() { return accessToken; }
     public int GetPortID() { return portID; }
     public List<RTPlayer> GetPlayerList() { return playerList; }
 }
