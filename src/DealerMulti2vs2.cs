@@ -523,8 +523,6 @@ public class DealerMulti2vs2 : MonoBehaviour
 
     bool isAnimating()
     {
-        bool isAnimating = false;
-
         foreach (Card card in FindObjectsOfType<Card>())
         {
 
@@ -534,7 +532,7 @@ public class DealerMulti2vs2 : MonoBehaviour
             }
         }
 
-        return isAnimating;
+        return false;
     }
 
     void submitTrick(Combination combination, int player)
@@ -665,7 +663,7 @@ public class DealerMulti2vs2 : MonoBehaviour
 
         foreach (Card card in cardsTrick)
         {
-            card.transform.transform.GetComponent<SpriteRenderer>().sortingOrder = 41;
+            card.transform.GetComponent<SpriteRenderer>().sortingOrder = 41;
         }
 
 
@@ -931,11 +929,11 @@ public class DealerMulti2vs2 : MonoBehaviour
     {
         deck.make();
 
-        for (uint i = 0; i < 4 * 10; i++)
+        for (uint i = 0; i < 4 * cardsByPlayer; i++)
         {
             Vector2 cardValue = (Vector2)_packet.Data.GetVector2(i + 1);
             deck.cards[(int)i].suit = (int)cardValue.x;
-            deck.cards[(int)i].GetComponent<Card>().value = (int)cardValue.y;
+            deck.cards[(int)i].value = (int)cardValue.y;
 
         }
 
@@ -943,8 +941,7 @@ public class DealerMulti2vs2 : MonoBehaviour
 
     void setGameObjectsLayout()
     {
-        GameObject[] temp;
-        temp = new GameObject[4];
+        GameObject[] temp = new GameObject[4];
 
         for (int i = 0; i < temp.Length; i++)
         {
@@ -1139,7 +1136,7 @@ public class DealerMulti2vs2 : MonoBehaviour
 
                 info.SetVector2((uint)(i + 1), new Vector2(deck.cards[i].suit, deck.cards[i].value));
             }
-            info.SetInt((uint)deck.cards.Count + 1, starter);
+            info.SetInt((uint)deck.cards.Count + 1, _starter);
 
             GameSparksManager.instance.sendPacket(PacketCodes.startingInfo, GameSparksRT.DeliveryIntent.RELIABLE, info);
         }
@@ -1162,10 +1159,8 @@ public class DealerMulti2vs2 : MonoBehaviour
 
     void sortCards()
     {
-        Card[] group = new Card[cardsByPlayer];
+        Card[] group = hand[ownIndex].cards.ToArray();
         int[] numbers = new int[cardsByPlayer];
-
-        group = hand[ownIndex].cards.ToArray();
 
         int j = 0;
 

@@ -382,18 +382,17 @@ public class DealerSingle2vs2 : MonoBehaviour
     /// </summary>
     bool isAnimating()
     {
-        bool animationFound = false;
         Card[] cards = FindObjectsOfType<Card>();
 
         foreach (Card c in cards)
         {
-            if (c.isFlipping == true || c.isMoving == true || c.isRotating == true)
+            if (c.isFlipping || c.isMoving || c.isRotating)
             {
                 return true;
             }
         }
 
-        return animationFound;
+        return false;
     }
 
     /// <summary>
@@ -585,7 +584,7 @@ public class DealerSingle2vs2 : MonoBehaviour
         {
             // Waits until all 40 cards are in the capture piles, since parent changes may not be
             // reflected at once.
-            while (this.score[0].cards.Count + this.score[1].cards.Count + this.score[2].cards.Count + this.score[3].cards.Count < 40)
+            while (this.score[0].cards.Count + this.score[1].cards.Count + this.score[2].cards.Count + this.score[3].cards.Count < 4 * cardsByPlayer)
             { 
                 yield return null;
             }
@@ -792,7 +791,6 @@ public class DealerSingle2vs2 : MonoBehaviour
 
     public void loadNames()
     {
-        nameList = new List<string>();
         nameList = namesFile.text.Split('\n').ToList<string>();
 
         // Cuts the carriage return that ends each line but the last.
@@ -802,11 +800,9 @@ public class DealerSingle2vs2 : MonoBehaviour
 
     void sortCards()
     {
-        // These arrays are replaced or filled from the human hand. A hand of more than 10 cards
-        // would overflow cardsValueToSort.
-        Card[] cardsToSort = new Card[10];
-        int[] cardsValueToSort = new int[10];
-        cardsToSort = hand[0].cards.ToArray();
+        // A hand of more than cardsByPlayer cards would overflow cardsValueToSort.
+        Card[] cardsToSort = hand[0].cards.ToArray();
+        int[] cardsValueToSort = new int[cardsByPlayer];
         int i = 0;
         foreach (Card c in cardsToSort)
         {

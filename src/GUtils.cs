@@ -399,7 +399,7 @@ public class GUtils : MonoBehaviour
         // Returns false when no object carries the tag.
         foreach(GameObject go in GameObject.FindGameObjectsWithTag(tag))
         {
-            if(go.activeSelf == true)
+            if(go.activeSelf)
             {
                 status = true;
             }

@@ -275,10 +275,7 @@ public class GameSparksManager : MonoBehaviour
 
                     new ChangeUserDetailsRequest()
                         .SetDisplayName(ownDisplayName)
-                        .Send((response2) =>
-                        {
-                            var scriptData = response.ScriptData;
-                        });
+                        .Send((response2) => { });
 
 
                     loggedAsGuest = true;

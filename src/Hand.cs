@@ -90,7 +90,7 @@ public class Hand : MonoBehaviour
         }
         switch(handType)
         {
-        // 0.0174532925 converts degrees to radians. The first half of the cards goes in one row,
+        // The first half of the cards goes in one row,
         // and the second half is offset back by depth*deltaHeigth.
         case 0:
                 int depth = this.cardsPosition.Length;
@@ -101,18 +101,18 @@ public class Hand : MonoBehaviour
                     if(i < depth/2)
                     {
                         //I select the Y dimension of the frame to be inside the table boundaries
-                        this.cardsPosition[i].y = this.transform.position.y + (-width/2 + (i+ 0.5f + columns)%columns*width/columns)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f) + i*deltaHeigth*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].y = this.transform.position.y + (-width/2 + (i+ 0.5f + columns)%columns*width/columns)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad) + i*deltaHeigth*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                     
                         //I select the X dimension of the frame to be inside the table boundaries
-                        this.cardsPosition[i].x = this.transform.position.x + (-width/2 + (i+ 0.5f + columns)%columns*width/columns)*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f) + i*deltaHeigth*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].x = this.transform.position.x + (-width/2 + (i+ 0.5f + columns)%columns*width/columns)*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad) + i*deltaHeigth*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                     }
                     else
                     {
                         //I select the Y dimension of the frame to be inside the table boundaries
-                        this.cardsPosition[i].y =  this.transform.position.y + (-width/2 + (i+ 0.5f + columns)%columns*width/columns)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f) - (i*deltaHeigth - depth*deltaHeigth)*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].y =  this.transform.position.y + (-width/2 + (i+ 0.5f + columns)%columns*width/columns)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad) - (i*deltaHeigth - depth*deltaHeigth)*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                     
                         //I select the X dimension of the frame to be inside the table boundaries
-                        this.cardsPosition[i].x =  this.transform.position.x + (-width/2 + (i+ 0.5f + columns)%columns*width/columns)*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f) - (i*deltaHeigth - depth*deltaHeigth) * Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].x =  this.transform.position.x + (-width/2 + (i+ 0.5f + columns)%columns*width/columns)*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad) - (i*deltaHeigth - depth*deltaHeigth) * Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                     }
                     // Fans the cards around the centre. With 4 cards, i-depth/2 gives -2, -1, 0, 1
                     // times deltaRot.
@@ -130,18 +130,18 @@ public class Hand : MonoBehaviour
                     if(i < depth/2)
                     {
                         //I select the Y dimension of the frame to be inside the table boundaries
-                        this.cardsPosition[i].y = this.transform.position.y + (-width/2 + (i+ 0.5f)*width/this.cards.Count)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f) + i*deltaHeigth*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].y = this.transform.position.y + (-width/2 + (i+ 0.5f)*width/this.cards.Count)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad) + i*deltaHeigth*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                     
                         //I select the X dimension of the frame to be inside the table boundaries
-                        this.cardsPosition[i].x = this.transform.position.x + (-width/2 + (i+ 0.5f)*width/this.cards.Count)*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f) + i*deltaHeigth*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].x = this.transform.position.x + (-width/2 + (i+ 0.5f)*width/this.cards.Count)*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad) + i*deltaHeigth*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                     }
                     else
                     {
                         //I select the Y dimension of the frame to be inside the table boundaries
-                        this.cardsPosition[i].y =  this.transform.position.y + (-width/2 + (i+ 0.5f)*width/this.cards.Count)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f) - (i*deltaHeigth - depth*deltaHeigth)*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].y =  this.transform.position.y + (-width/2 + (i+ 0.5f)*width/this.cards.Count)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad) - (i*deltaHeigth - depth*deltaHeigth)*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                     
                         //I select the X dimension of the frame to be inside the table boundaries
-                        this.cardsPosition[i].x =  this.transform.position.x + (-width/2 + (i+ 0.5f)*width/this.cards.Count)*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f) - (i*deltaHeigth - depth*deltaHeigth) * Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].x =  this.transform.position.x + (-width/2 + (i+ 0.5f)*width/this.cards.Count)*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad) - (i*deltaHeigth - depth*deltaHeigth) * Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                     }
                     this.cardsRotation[i] = this.transform.rotation.eulerAngles.z + deltaRot* (i - depth/2);     
                 }
@@ -156,8 +156,8 @@ public class Hand : MonoBehaviour
 
                     for(int i = 0; i < this.cardsPosition.Length; i++)
                     {
-                        this.cardsPosition[i].x = this.transform.position.x + (-newFixedWidth/2 + (i+ 0.5f )*newFixedWidth/this.cards.Count)*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f);
-                        this.cardsPosition[i].y = this.transform.position.y + (-newFixedWidth/2 + (i+ 0.5f)*newFixedWidth/this.cards.Count)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].x = this.transform.position.x + (-newFixedWidth/2 + (i+ 0.5f )*newFixedWidth/this.cards.Count)*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
+                        this.cardsPosition[i].y = this.transform.position.y + (-newFixedWidth/2 + (i+ 0.5f)*newFixedWidth/this.cards.Count)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                         this.cardsRotation[i] = this.transform.rotation.eulerAngles.z;
                     }
                 }
@@ -169,8 +169,8 @@ public class Hand : MonoBehaviour
 
                     for(int i = 0; i < this.cardsPosition.Length; i++)
                     {
-                        this.cardsPosition[i].x = this.transform.position.x + (-newFixedWidth/2 + (i+ 0.5f + columns)%columns*newFixedWidth/columns)*Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f);
-                        this.cardsPosition[i].y = this.transform.position.y + (-newFixedWidth/2 + (i+ 0.5f + columns)%columns*newFixedWidth/columns)*Mathf.Sin(this.transform.rotation.eulerAngles.z*0.0174532925f)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*0.0174532925f);
+                        this.cardsPosition[i].x = this.transform.position.x + (-newFixedWidth/2 + (i+ 0.5f + columns)%columns*newFixedWidth/columns)*Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
+                        this.cardsPosition[i].y = this.transform.position.y + (-newFixedWidth/2 + (i+ 0.5f + columns)%columns*newFixedWidth/columns)*Mathf.Sin(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad)  + (- heigth/2*(i/columns) + (pivot.y / 2) *heigth) *Mathf.Cos(this.transform.rotation.eulerAngles.z*Mathf.Deg2Rad);
                         this.cardsRotation[i] = this.transform.rotation.eulerAngles.z;
                     }
                 }

@@ -11,7 +11,7 @@ public class MainCameraRatio : MonoBehaviour
     {
         // Shrinks the camera's viewport to 16:9, leaving black bars above and below or at the
         // sides.
-        float windowaspect = (float)Screen.width / (float)Screen.height;
+        float windowaspect = (float)Screen.width / Screen.height;
         float scaleheight = windowaspect / targetaspect;
         Camera camera = GetComponent<Camera>();
         Rect rect = camera.rect;

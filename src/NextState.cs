@@ -133,7 +133,7 @@ public class NextState
         // With notOwned empty this is 0/0, NaN. In mode 1 a value-0 throw gets infinity, so the
         // ascending sort puts it last.
         if (throwCard.value != 0 || GameMode.mode != 1)
-            scopaProbability = ((float)matchNum / (float)notOwned.Count) + UnityEngine.Random.Range(0f, 0.0001f);
+            scopaProbability = ((float)matchNum / notOwned.Count) + UnityEngine.Random.Range(0f, 0.0001f);
         else
             scopaProbability = float.PositiveInfinity;
     }

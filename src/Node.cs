@@ -91,7 +91,7 @@ public class Node
                 //Aggiorna il punteggio del nodo figlio
                 if (num == this.rootPlayerNum || num == GUtils.increaseIndex(this.rootPlayerNum, 2))
                 {
-                    children[children.Count - 1].score = (float)(GUtils.getScoreCards(evaluatedTrick.maximumScoreComb));
+                    children[children.Count - 1].score = GUtils.getScoreCards(evaluatedTrick.maximumScoreComb);
                     // Clearing the table is worth one extra point, like a scopa.
                     if (subTable.Count == 0)
                     {
@@ -100,7 +100,7 @@ public class Node
                 }
                 else
                 {
-                    children[children.Count - 1].score = (float)(GUtils.getScoreCards(evaluatedTrick.maximumScoreComb));
+                    children[children.Count - 1].score = GUtils.getScoreCards(evaluatedTrick.maximumScoreComb);
                     children[children.Count - 1].score *= -1;
 
                     if (subTable.Count == 0)

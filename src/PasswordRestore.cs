@@ -66,7 +66,7 @@ public class PasswordRestore : MonoBehaviour
         .Send((response) => {
             // Success is detected only by "complete" appearing in the error JSON. Anything else is
             // reported as an unknown email.
-            if(!response.Errors.JSON.ToString().Contains("complete"))       //error if the email typed is not associated to an account
+            if(!response.Errors.JSON.Contains("complete"))       //error if the email typed is not associated to an account
             {
                 infoText.text = "Email non trovata.";
                 infoText.color = Color.red;
@@ -102,7 +102,7 @@ public class PasswordRestore : MonoBehaviour
                 .Send((response) => {
                 // Shows the error only when errors exist and none contain "complete". Otherwise
                 // the reset is reported as successful and the fields are cleared.
-                if(response.HasErrors && !response.Errors.JSON.ToString().Contains("complete"))            //error if the token inserted is rong
+                if(response.HasErrors && !response.Errors.JSON.Contains("complete"))            //error if the token inserted is rong
                 {
                     infoText.text = "Token errato.";
                     infoText.color = Color.red;

@@ -80,7 +80,7 @@ namespace GameSparks.Core
         }
     }
 
-    // What every response has: errors (a JSON object, null without errors) and script data.
+    // What every response has: errors (a JSON object, null without errors).
     public abstract class GSTypedResponse
     {
         internal JsonObject response;
@@ -98,8 +98,6 @@ namespace GameSparks.Core
             null => null,
             JsonNode n => new GSData(new JsonObject { ["error"] = n.DeepClone() }),
         };
-
-        public GSData ScriptData => response["scriptData"] is JsonObject o ? new GSData(o) : null;
     }
 
     public static class GS
