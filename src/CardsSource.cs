@@ -108,12 +108,12 @@ public class CardsSource : MonoBehaviour
         cards = new Sprite[rows, columns];
         float h = (cardsSheet.texture.height / rows);
         float w = (cardsSheet.texture.width / columns);
-        for (int i = 0; i < columns; i++)
+        for (int column = 0; column < columns; column++)
         {
-            for (int i2 = 0; i2 < rows; i2++)
+            for (int row = 0; row < rows; row++)
             {
-                Rect r = new Rect((i * w), (i2 * h), w, h);
-                cards[i2, i] = Sprite.Create(cardsSheet.texture, r, Vector2.one / 2);
+                Rect r = new Rect((column * w), (row * h), w, h);
+                cards[row, column] = Sprite.Create(cardsSheet.texture, r, Vector2.one / 2);
             }
         }
     }
